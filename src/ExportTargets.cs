@@ -1,6 +1,5 @@
 using System.Collections.Specialized;
 using System.Text;
-using Autodesk.ProcessPower.PnPClient;
 
 namespace Autodesk.ProcessPower.Common
 {

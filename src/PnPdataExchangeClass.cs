@@ -84,12 +84,6 @@ namespace Autodesk.ProcessPower.Common
         public string excelFileName;
     };
 
-    public interface IPnPCollectionItem
-    {
-        string Name { get; set; }
-    };
-
-
     public interface PnPAbstractCollection<T>
     {
         T this[int idx] { get; }
