@@ -17,6 +17,8 @@ namespace Autodesk.ProcessPower.Common
     {
       if (value < kEpsilon && value > -kEpsilon)
         return "0\"";
+      if (value < 0)
+        return "-" + FeetInchesFromDouble(-value, precision);
 
       // Round to the nearest fraction of the given precision
       double exactness = 0.5;

@@ -22,7 +22,9 @@ namespace Autodesk.ProcessPower.Common
 
         public MapCellKey[] Keys()
         {
-            return (MapCellKey[])(m_hashtab.Keys);
+            MapCellKey[] keys = new MapCellKey[m_hashtab.Count];
+            m_hashtab.Keys.CopyTo(keys, 0);
+            return keys;
         }
         public MapCellValue this[MapCellKey key]
         {
