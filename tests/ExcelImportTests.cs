@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.ProcessPower.Common;
 using ClosedXML.Excel;
@@ -9,9 +10,38 @@ namespace PnPCommonMgd.Tests
     public class ExcelImportTests
     {
         [Fact]
+        public void SheetNamedByTheClassMapIsReadByNameOrIndex()
+        {
+            string file = Path.Combine(Fixtures.Folder(), "pumps.xlsx");
+            var rows = new RowSource("Pumps", new[] { "TAG", "STATUS" }, new[] { "P-101", "O" }, new[] { "P-102", "C" });
+            new PnPExportManager(null, new PnPExcelMultiSheetExportTarget(file, "Pump"), rows).Export(false);
+            ExcelExportTests.Saved(file).Dispose();
+
+            var source = new PnPExcelSheetImportSource(file, "Pump");
+            source.Prepare(Fixtures.PumpMap());
+
+            Assert.Equal(new[] { "TAG", "STATUS" }, source.getPropertyNames().Cast<string>());
+            Assert.True(source.Next());
+            Assert.Equal("P-101", source["TAG"]);
+            Assert.Equal("O", source[2]);
+            Assert.True(source.Next());
+            Assert.Equal("C", source["STATUS"]);
+            Assert.Equal("", source["SIZE"]);
+            Assert.False(source.Next());
+            Assert.Equal("pumps.xlsx", source.FileName);
+            source.Dispose();
+
+            var bySheet = new PnPExcelSheetImportSource(file, "Pumps");
+            bySheet.Prepare(null);
+            Assert.True(bySheet.Next());
+            Assert.Equal("P-101", bySheet[1]);
+            bySheet.Dispose();
+        }
+
+        [Fact]
         public void MissingSheetShowsAWarningAndGivesNoRows()
         {
-            string file = Path.Combine(Path.GetTempPath(), "pnp-nosheet.xlsx");
+            string file = Path.Combine(Fixtures.Folder(), "other.xlsx");
             using (var wb = new XLWorkbook())
             {
                 wb.Worksheets.Add("Other").Cell(1, 1).Value = "Tag";
