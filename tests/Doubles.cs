@@ -4,7 +4,9 @@ using System.Collections.Specialized;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Autodesk.ProcessPower.Common;
+using ClosedXML.Excel;
 
 namespace PnPCommonMgd.Tests
 {
@@ -85,6 +87,28 @@ namespace PnPCommonMgd.Tests
             string folder = Path.Combine(Path.GetTempPath(), "pnp-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
+        }
+
+        /// <summary>
+        /// Opens the workbook that the library exported to the file. The library leaves the saved
+        /// package to the GC to close (PnPExportManager.SaveAs), and Mono's conservative GC may keep it
+        /// open a while, so this collects until the file can be opened.
+        /// </summary>
+        public static XLWorkbook Exported(string file)
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                try
+                {
+                    return new XLWorkbook(Path.ChangeExtension(file, ".xlsx"));
+                }
+                catch (IOException) when (attempt < 50)
+                {
+                    Thread.Sleep(100);
+                }
+            }
         }
 
         /// <summary>

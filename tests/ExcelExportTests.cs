@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -37,15 +36,7 @@ namespace PnPCommonMgd.Tests
             string file = Path.Combine(Fixtures.Folder(), "pumps.dat");
             var target = new PnPExcelMultiSheetExportTarget(file, "Pump");
             new TitledExportManager(Fixtures.PumpMap(), target, new ArrayList(sources)).Export(withEmptySheets, decorations);
-            return Saved(file);
-        }
-
-        // The library leaves the saved package's file handle to the GC; let its finalizers run first.
-        internal static XLWorkbook Saved(string file)
-        {
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            return new XLWorkbook(Path.ChangeExtension(file, ".xlsx"));
+            return Fixtures.Exported(file);
         }
 
         static DataTable Table(string name, int rows)
@@ -66,7 +57,7 @@ namespace PnPCommonMgd.Tests
             var source = new RowSource("Pumps", Cols, new[] { "P-101", "O" }, new[] { "P-102", "C" });
             new PnPExportManager(Fixtures.PumpMap(), new PnPExcelMultiSheetExportTarget(file, "Pump"), source).Export(false);
 
-            using (XLWorkbook wb = Saved(file))
+            using (XLWorkbook wb = Fixtures.Exported(file))
             {
                 IXLWorksheet ws = wb.Worksheet("Pumps");
                 Assert.Equal("TAG", ws.Cell(1, 1).GetString());

@@ -15,7 +15,7 @@ namespace PnPCommonMgd.Tests
             string file = Path.Combine(Fixtures.Folder(), "pumps.xlsx");
             var rows = new RowSource("Pumps", new[] { "TAG", "STATUS" }, new[] { "P-101", "O" }, new[] { "P-102", "C" });
             new PnPExportManager(null, new PnPExcelMultiSheetExportTarget(file, "Pump"), rows).Export(false);
-            ExcelExportTests.Saved(file).Dispose();
+            Fixtures.Exported(file).Dispose();
 
             var source = new PnPExcelSheetImportSource(file, "Pump");
             source.Prepare(Fixtures.PumpMap());

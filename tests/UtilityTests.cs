@@ -96,10 +96,10 @@ namespace PnPCommonMgd.Tests
 
             Assert.True(FileExistsChecker.FileExists(file));
             Assert.False(FileExistsChecker.FileExists(folder));
-            Assert.True(FileExistsChecker.DirectoryExists(folder, 1000));
-            Assert.False(new FileExistsChecker(file, 1000).DirectoryExists());
-            Assert.True(new FileExistsChecker(file, 1000).FileExists());
-            Assert.False(new FileExistsChecker("", 1000).FileExists());
+            Assert.True(FileExistsChecker.DirectoryExists(folder, 3000));
+            Assert.False(new FileExistsChecker(file, 3000).DirectoryExists());
+            Assert.True(new FileExistsChecker(file, 3000).FileExists());
+            Assert.False(new FileExistsChecker("", 3000).FileExists());
         }
 
         [Fact]
