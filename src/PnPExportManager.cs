@@ -50,7 +50,6 @@ namespace Autodesk.ProcessPower.Common
             {
                 return;
             }
-            var isWorkbookSaved = false;
             using (var wb = new XLWorkbook())
             {
                 for (int nSource = m_sources.Count - 1; nSource >= 0; --nSource)
@@ -81,14 +80,7 @@ namespace Autodesk.ProcessPower.Common
                 {
                     filePath = Path.ChangeExtension(filePath, ".xlsx");
                     SaveAs(wb, filePath);
-                    isWorkbookSaved = true;
                 }
-            }
-            if (isWorkbookSaved)
-            {
-                // call GC to release the file handle or the exported Excel document will still be marked as "in use",
-                // even after the workbook is closed.
-                GC.Collect();
             }
         }
 
@@ -106,7 +98,7 @@ namespace Autodesk.ProcessPower.Common
             {
                 wb.SaveAs(stream);
                 SpreadsheetDocument doc = SpreadsheetDocument.Open(stream, true);
-                doc.SaveAs(filePath);
+                doc.SaveAs(filePath).Dispose();
                 doc.Close();
             }
         }

@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Autodesk.ProcessPower.Common;
 using ClosedXML.Excel;
 
@@ -90,25 +89,11 @@ namespace PnPCommonMgd.Tests
         }
 
         /// <summary>
-        /// Opens the workbook that the library exported to the file. The library leaves the saved
-        /// package to the GC to close (PnPExportManager.SaveAs), and Mono's conservative GC may keep it
-        /// open a while, so this collects until the file can be opened.
+        /// Opens the workbook that the library exported to the file.
         /// </summary>
         public static XLWorkbook Exported(string file)
         {
-            for (int attempt = 1; ; attempt++)
-            {
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
-                try
-                {
-                    return new XLWorkbook(Path.ChangeExtension(file, ".xlsx"));
-                }
-                catch (IOException) when (attempt < 50)
-                {
-                    Thread.Sleep(100);
-                }
-            }
+            return new XLWorkbook(Path.ChangeExtension(file, ".xlsx"));
         }
 
         /// <summary>

@@ -57,6 +57,7 @@ namespace PnPCommonMgd.Tests
             var source = new RowSource("Pumps", Cols, new[] { "P-101", "O" }, new[] { "P-102", "C" });
             new PnPExportManager(Fixtures.PumpMap(), new PnPExcelMultiSheetExportTarget(file, "Pump"), source).Export(false);
 
+            Assert.Equal(new[] { "Pumps" }, ExcelUtils.GetSheets(Path.ChangeExtension(file, ".xlsx")));
             using (XLWorkbook wb = Fixtures.Exported(file))
             {
                 IXLWorksheet ws = wb.Worksheet("Pumps");
