@@ -165,6 +165,7 @@ namespace Autodesk.ProcessPower.Common
 				else
 				{
 					MessageBox.Show(message, PnPCommonMgdRes.UNSAVED_DATA, MessageBoxButton.OK, MessageBoxImage.Warning);
+					return(false);
 				}
 				for (int i = 0; i<m_stringTablesCustTemp.Count; ++i)
 				{
@@ -186,6 +187,8 @@ namespace Autodesk.ProcessPower.Common
 				// to cancel changes we just copy the current table to the changed table from the temp table.
 				m_stringTablesCust[i] = new Dictionary<string, string>(m_stringTablesCustTemp[i]);
 			}
+			// the document and the tables are then read again from the customization file.
+			CustomizationFile = m_customFile;
 			return(true);
 		}
 
@@ -305,10 +308,13 @@ namespace Autodesk.ProcessPower.Common
 						if (locString.Equals(entry.Value, StringComparison.InvariantCultureIgnoreCase))
 						{
 							enString		= entry.Key;
+							found				= true;
 							break;
 						}
 					}
 				}
+				if (!found)
+					return(false);
 			}
 			catch 
 			{
@@ -481,6 +487,10 @@ namespace Autodesk.ProcessPower.Common
 			timestamp = DateTime.MinValue;
             if (string.IsNullOrEmpty(filename) || xmldoc == null || tables == null)
 				return(false);
+			// Forget what an earlier load gave, so only this file's strings are left.
+			xmldoc.RemoveAll();
+			foreach (Dictionary<string, string> table in tables)
+				table.Clear();
 			try
 			{
 				if(!File.Exists(filename))

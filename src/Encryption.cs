@@ -23,7 +23,7 @@ namespace Autodesk.ProcessPower.Common
         /// <param name="dwFlags">This must be set to CRYPT_VERIFY_CONTEXT (0xF0000000)</param>
         /// <returns>Success or failure</returns>
         [DllImport("Advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
-        private static extern bool CryptAcquireContextW(ref IntPtr phProv, string szContainer, string szProvider, ulong dwProvType, ulong dwFlags);
+        private static extern bool CryptAcquireContextW(ref IntPtr phProv, string szContainer, string szProvider, uint dwProvType, uint dwFlags);
 
         /// <summary>
         /// Function that interface with Windows CSP to generate hash values
@@ -35,7 +35,7 @@ namespace Autodesk.ProcessPower.Common
         /// <param name="phHash">ptr to hash object handle, the function fills in the variable pointed to by this parameter with the handle of the new hash object</param>
         /// <returns>Success or failure</returns>
         [DllImport("Advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
-        private static extern bool CryptCreateHash(IntPtr hProv, uint Algid, IntPtr hKey, ulong dwFlags, ref IntPtr phHash);
+        private static extern bool CryptCreateHash(IntPtr hProv, uint Algid, IntPtr hKey, uint dwFlags, ref IntPtr phHash);
 
         /// <summary>
         /// Function that interfaces with Windows CSP to generate hash values
@@ -46,7 +46,7 @@ namespace Autodesk.ProcessPower.Common
         /// <param name="dwFlags">Must be zero</param>
         /// <returns>Success or failure</returns>
         [DllImport("Advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
-        private static extern bool CryptHashData(IntPtr hHash, byte[] pbData, ulong dwDataLen, ulong dwFlags);
+        private static extern bool CryptHashData(IntPtr hHash, byte[] pbData, uint dwDataLen, uint dwFlags);
 
         /// <summary>
         /// Function that interfaces with Windows CSP to generate hash values
@@ -58,7 +58,7 @@ namespace Autodesk.ProcessPower.Common
         /// <param name="dwFlags">Must be zero</param>
         /// <returns>Success or failure</returns>
         [DllImport("Advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
-        private static extern bool CryptGetHashParam(IntPtr hHash, ulong dwParam, byte[] pbData, ref ulong dwDataLen, ulong dwFlags);
+        private static extern bool CryptGetHashParam(IntPtr hHash, uint dwParam, byte[] pbData, ref uint dwDataLen, uint dwFlags);
 
         /// <summary>
         /// Function that interfaces with Windows CSP to generate hash values
@@ -75,7 +75,7 @@ namespace Autodesk.ProcessPower.Common
         /// <param name="dwFlags">Must be zero</param>
         /// <returns>Success or failure</returns>
         [DllImport("Advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
-        private static extern bool CryptReleaseContext(IntPtr hProv, ulong dwFlags);
+        private static extern bool CryptReleaseContext(IntPtr hProv, uint dwFlags);
 
         /// <summary>
         /// Encrypts the string into an array of bytes with default AES algorithm.
@@ -271,13 +271,13 @@ namespace Autodesk.ProcessPower.Common
 
                     if (CryptHashData(phHash,               // handle of hash object
                                 byteInput,                  // ptr to buffer that contains input data
-                                (ulong)byteInput.Length,    // how large is buffer
+                                (uint)byteInput.Length,    // how large is buffer
                                 0))                         // flags
                     {
                         byte[] hashvalue = new byte[16];
 
                         // get 16-bytes of resulting hash
-                        ulong length = (ulong)16;
+                        uint length = (uint)16;
 
                         if (CryptGetHashParam(phHash,           // handle to hash object from which you want to get a value
                                     2,                          // get a computed hash value (HP_HASHVAL)

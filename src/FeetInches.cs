@@ -88,7 +88,7 @@ namespace Autodesk.ProcessPower.Common
       if (hasInches)
         result += "\"";
 
-      return result;
+      return result.Length > 0 ? result : "0\"";
     }
 
     static readonly double kEpsilon = 1e-8;

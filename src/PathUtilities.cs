@@ -104,6 +104,7 @@ namespace Autodesk.ProcessPower.Common
         System.IO.File.Delete(file);
       }
 
+      System.IO.File.SetAttributes(pFolderPath, System.IO.FileAttributes.Normal);
       System.IO.Directory.Delete(pFolderPath);
     }
   }

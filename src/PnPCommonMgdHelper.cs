@@ -2,6 +2,7 @@ using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 
@@ -65,7 +66,7 @@ namespace Autodesk.ProcessPower.Common
 
             strFullPath = System.IO.Path.Combine(strDir, strFileName);
 
-            while (strFullPath.Length > 260)
+            while (strFullPath.Length > 260 && strFileName.Length >= 5)
             {
                 strFileName = strFileName.Remove(strFileName.Length - 5, 1);
                 strFullPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(strFullPath), strFileName);
@@ -135,9 +136,9 @@ namespace Autodesk.ProcessPower.Common
                                         {
                                             string strVer = (string)officeInstallRoot.GetValue("LastProduct");
                                             // get "major" ver from string such as 12.0.6219.3730 by trimming the string at the 2nd appearance of the "."
-                                            int dotIndex = strVer.IndexOf('.');
-                                            dotIndex = strVer.IndexOf('.', dotIndex+1);
-                                            decimal instOfVer = string.IsNullOrEmpty(strVer) ? kotoOVer : Decimal.Parse(strVer.Substring(0, dotIndex));
+                                            int dotIndex = string.IsNullOrEmpty(strVer) ? -1 : strVer.IndexOf('.');
+                                            dotIndex = string.IsNullOrEmpty(strVer) ? -1 : strVer.IndexOf('.', dotIndex+1);
+                                            decimal instOfVer = string.IsNullOrEmpty(strVer) ? kotoOVer : Decimal.Parse(dotIndex < 0 ? strVer : strVer.Substring(0, dotIndex), CultureInfo.InvariantCulture);
                                             if (instOfVer > kotoOVer) kotoOVer = instOfVer;
                                         }
                                     }

@@ -134,7 +134,7 @@ namespace Autodesk.ProcessPower.Common
 		{
 			try
 			{
-				if( !Directory.Exists( Path.GetDirectoryName(filename) ) )
+				if( !String.IsNullOrEmpty( Path.GetDirectoryName(filename) ) && !Directory.Exists( Path.GetDirectoryName(filename) ) )
 					Directory.CreateDirectory( Path.GetDirectoryName(filename) );
 				StreamWriter writer = new StreamWriter( filename );
 				ToXmlStreamWriter( writer );

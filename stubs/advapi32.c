@@ -1,8 +1,8 @@
 /*
  * Stand-in for Windows' Advapi32.dll under Mono on Linux (built as libAdvapi32.so): the CryptoAPI
  * calls that Encryption.ComputeHashGuid makes. It makes CALG_MD5 hashes only, handing on to
- * OpenSSL's libcrypto. The parameters follow the managed declarations: DWORDs come as 64-bit
- * unsigned longs, and BOOL results are ints.
+ * OpenSSL's libcrypto. As in the managed declarations, DWORDs are 32-bit unsigned ints, and BOOL
+ * results are ints.
  */
 #include <openssl/evp.h>
 
@@ -13,18 +13,18 @@
 static int s_context;
 
 int CryptAcquireContextW(void **phProv, const void *szContainer, const void *szProvider,
-                         unsigned long dwProvType, unsigned long dwFlags)
+                         unsigned int dwProvType, unsigned int dwFlags)
 {
     *phProv = &s_context;
     return 1;
 }
 
-int CryptReleaseContext(void *hProv, unsigned long dwFlags)
+int CryptReleaseContext(void *hProv, unsigned int dwFlags)
 {
     return hProv == &s_context;
 }
 
-int CryptCreateHash(void *hProv, unsigned int Algid, void *hKey, unsigned long dwFlags, void **phHash)
+int CryptCreateHash(void *hProv, unsigned int Algid, void *hKey, unsigned int dwFlags, void **phHash)
 {
     EVP_MD_CTX *ctx;
     if (hProv != &s_context || Algid != CALG_MD5)
@@ -39,16 +39,16 @@ int CryptCreateHash(void *hProv, unsigned int Algid, void *hKey, unsigned long d
     return 1;
 }
 
-int CryptHashData(void *hHash, const unsigned char *pbData, unsigned long dwDataLen, unsigned long dwFlags)
+int CryptHashData(void *hHash, const unsigned char *pbData, unsigned int dwDataLen, unsigned int dwFlags)
 {
     return EVP_DigestUpdate((EVP_MD_CTX *)hHash, pbData, dwDataLen);
 }
 
-int CryptGetHashParam(void *hHash, unsigned long dwParam, unsigned char *pbData, unsigned long *pdwDataLen,
-                      unsigned long dwFlags)
+int CryptGetHashParam(void *hHash, unsigned int dwParam, unsigned char *pbData, unsigned int *pdwDataLen,
+                      unsigned int dwFlags)
 {
     unsigned int length = 0;
-    if (dwParam != HP_HASHVAL || *pdwDataLen < (unsigned long)EVP_MD_size(EVP_md5()))
+    if (dwParam != HP_HASHVAL || *pdwDataLen < (unsigned int)EVP_MD_size(EVP_md5()))
         return 0;
     if (!EVP_DigestFinal_ex((EVP_MD_CTX *)hHash, pbData, &length))
         return 0;

@@ -120,6 +120,12 @@ namespace PnPCommonMgd.Tests
             Assert.True(status.Used);
             Assert.Equal("C", status.FindValueMapByName("Closed").ExternalValueName);
             Assert.Equal(3, pump.PropertyPairCollection.Count);
+
+            string current = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(map.XmlFileName));
+            try { map.ToXmlFile("plain.xml"); }
+            finally { Directory.SetCurrentDirectory(current); }
+            Assert.Equal("Pumps", PnPMap.FromXmlFile(Path.Combine(Path.GetDirectoryName(map.XmlFileName), "plain.xml")).Name);
         }
 
         [Fact]

@@ -74,6 +74,9 @@ namespace PnPCommonMgd.Tests
             string english = null;
             Assert.True(reader.FindGlobalString(Table.ClassNameOrProperty, "meine pumpe", ref english));
             Assert.Equal("Pump", english);
+
+            reader.CustomizationFile = Path.Combine(Fixtures.Folder(), "other.xml");
+            Assert.Equal("Pumpe", Find(reader, Table.ClassNameOrProperty, "Pump"));
         }
 
         [Fact]
@@ -115,6 +118,7 @@ namespace PnPCommonMgd.Tests
             Assert.Equal("Meine Pumpe", Find(reader, Table.ClassNameOrProperty, "Pump"));
 
             Assert.True(reader.CancelStringTablesEdit());
+            Assert.False(reader.CustomModified);
             Assert.Equal("Baugröße", Find(reader, Table.ClassNameOrProperty, "Pump", "Size"));
             Assert.Equal("Pumpe", Find(reader, Table.ClassNameOrProperty, "Pump"));
         }

@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Autodesk.ProcessPower.Common;
 using Microsoft.Win32;
 using Xunit;
@@ -22,6 +24,10 @@ namespace PnPCommonMgd.Tests
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(wow + @"\Common\ProductVersion"))
                     key.SetValue("LastProduct", "15.0.4420.1017");
                 Assert.Equal(15.0M, PnPCommonMgdHelper.OfficeProductVersion);
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try { Assert.Equal(15.0M, PnPCommonMgdHelper.OfficeProductVersion); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
 
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(office + @"\Excel\InstallRoot"))
                     key.SetValue("Path", folder + "missing" + Path.DirectorySeparatorChar);
