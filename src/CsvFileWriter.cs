@@ -37,6 +37,7 @@ namespace Autodesk.ProcessPower.Common
         {
             if (m_fstream != null)
                 m_fstream.Close();
+            m_fstream = null;
         }
 
         public void WriteProperties(StringCollection props)

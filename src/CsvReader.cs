@@ -66,6 +66,8 @@ namespace Autodesk.ProcessPower.Common
                     }
                     status = QuotaStatus.EndWith;
                     inQuota = false;
+                    if (sb == null)
+                        sb = string.Empty;
                     break;
                 }
                 else
@@ -140,7 +142,7 @@ namespace Autodesk.ProcessPower.Common
         private StringCollection m_fieldNames;
         private Dictionary<string, int> m_fieldNameToIndex;
         IEnumerable<Tuple<string, QuotaStatus>> m_currentLine;
-        static CsvLineParser s_parser;
+        CsvLineParser m_parser;
         
         public CsvReader(string fname, Encoding encoding, char delimiter)
         {
@@ -148,7 +150,7 @@ namespace Autodesk.ProcessPower.Common
             m_reader = null;
             m_fieldNames = null;
             m_encoding = encoding;
-            s_parser = new CsvLineParser(delimiter);
+            m_parser = new CsvLineParser(delimiter);
         }
 
         public CsvReader(string fname, bool isUnicode)
@@ -157,7 +159,7 @@ namespace Autodesk.ProcessPower.Common
             m_reader = null;
             m_fieldNames = null;
             m_encoding = isUnicode ? Encoding.Unicode : Encoding.Default;
-            s_parser = new CsvLineParser(isUnicode ? '\t' : ',');
+            m_parser = new CsvLineParser(isUnicode ? '\t' : ',');
         }
 
 
@@ -175,7 +177,7 @@ namespace Autodesk.ProcessPower.Common
                 int pos = 0;
                 foreach (string s in m_fieldNames)
                 {
-                    if (!string.IsNullOrEmpty(s))
+                    if (!string.IsNullOrEmpty(s) && !m_fieldNameToIndex.ContainsKey(s))
                         m_fieldNameToIndex.Add(s, pos);
                     pos++;
                 }
@@ -239,7 +241,7 @@ namespace Autodesk.ProcessPower.Common
 
         IEnumerable<Tuple<string, QuotaStatus>> ParseLine(string line)
         {
-            return s_parser.Parse(line);
+            return m_parser.Parse(line);
         }
 
     }

@@ -60,7 +60,8 @@ namespace Autodesk.ProcessPower.Common
     /// </summary>
     public void Dispose()
     {
-      m_reader.Close();
+      if (m_reader != null)
+        m_reader.Close();
     }
 
     /// <summary>

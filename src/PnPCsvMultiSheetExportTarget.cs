@@ -125,7 +125,8 @@ namespace Autodesk.ProcessPower.Common
         }
         catch
         {
-
+          // the copy failed: the exported data is not where it was asked for, so say so.
+          throw;
         }
       }
       //cleanup all temp files
@@ -167,6 +168,8 @@ namespace Autodesk.ProcessPower.Common
     /// <param name="readOnly">denotes a column as read-only</param>
     public void NewCol(string name, bool readOnly)
     {
+      if (m_activeSheet == null)
+        return;
       if (!m_columns.ContainsKey(m_activeSheet))
       {
         m_columns.Add(m_activeSheet, new Dictionary<string, bool>());

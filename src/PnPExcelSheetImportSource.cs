@@ -170,7 +170,7 @@ namespace Autodesk.ProcessPower.Common
 
       try
       {
-        m_rowCount = m_sheet.RowsUsed(XLCellsUsedOptions.Contents).Count();
+        m_rowCount = m_sheet.LastRowUsed(XLCellsUsedOptions.Contents).RowNumber();
       }
       catch
       {
@@ -186,7 +186,8 @@ namespace Autodesk.ProcessPower.Common
       cs?.ForEach(c =>
       {
         string name = c.Cell(1).GetString();
-        this.m_prop2ColNumberDic.Add(name, c.ColumnNumber());
+        if (!this.m_prop2ColNumberDic.ContainsKey(name))
+          this.m_prop2ColNumberDic.Add(name, c.ColumnNumber());
         props.Add(name);
       });
       return props;
@@ -279,7 +280,7 @@ namespace Autodesk.ProcessPower.Common
       {
         if (m_sheet == null) { return 0; }
 
-        return m_sheet.ColumnCount();
+        return m_sheet.ColumnsUsed(XLCellsUsedOptions.AllContents).Count();
       }
     }
 

@@ -194,7 +194,7 @@ namespace Autodesk.ProcessPower.Common
 										{
 											// Reads the matched target row by the index stored for
 											// its key.
-											srcvalue = m_target[tgtName,count];
+											srcvalue = m_target[(string)extToTgtMap[tgtName],count];
 											if( cMap != null )
 											{
 												PnPPropertyPair pair = cMap.FindPairByExternalPropertyName( ss );
@@ -211,7 +211,7 @@ namespace Autodesk.ProcessPower.Common
 												else
 												{
 													foreach( PnPValueMap mapItem in valueMaps )
-														if( String.Compare( mapItem.Name, srcvalue.ToString() ) == 0 )
+														if( srcvalue != null && String.Compare( mapItem.Name, srcvalue.ToString() ) == 0 )
 														{
 															v = srcvalue.ToString();
 															break;

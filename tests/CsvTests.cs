@@ -39,6 +39,14 @@ namespace PnPCommonMgd.Tests
         }
 
         [Fact]
+        public void FileThatCannotBeWrittenFailsTheExport()
+        {
+            string file = Path.Combine(Fixtures.Folder(), "missing", "pumps.csv");
+            var manager = new PnPExportManager(null, new PnPCsvMultiSheetExportTarget(file, "Pumps"), new RowSource("Pumps", Cols, new[] { "P-101", "" }));
+            Assert.Throws<DirectoryNotFoundException>(() => manager.Export(false));
+        }
+
+        [Fact]
         public void SingleFileTargetAndWriterWriteCommaOrUnicodeTabFiles()
         {
             string folder = Fixtures.Folder();
@@ -67,18 +75,21 @@ namespace PnPCommonMgd.Tests
         public void ImportSourceReadsHeaderAndRowsByNameOrIndex()
         {
             string file = Path.Combine(Fixtures.Folder(), "pumps.csv");
-            File.WriteAllText(file, "TAG,NOTE,SIZE\nP-101,\"a, \"\"b\"\"\" ,4\nP-102,,\n");
+            File.WriteAllText(file, "TAG,NOTE,SIZE,tag\nP-101,\"a, \"\"b\"\"\" ,4\nP-102,\"\",,x\n");
             var source = new PnPCsvImportSource(file, "Pump");
             source.Prepare(null);
+            new CsvReader(file, true);
 
-            Assert.Equal(new[] { "TAG", "NOTE", "SIZE" }, source.getPropertyNames().Cast<string>());
+            Assert.Equal(new[] { "TAG", "NOTE", "SIZE", "tag" }, source.getPropertyNames().Cast<string>());
             Assert.True(source.Next());
             Assert.Equal("a, \"b\"", source["note"]);
             Assert.Equal("4", source[2]);
             Assert.Equal(3, source.Count);
             Assert.True(source.Next());
             Assert.Equal("P-102", source["TAG"]);
+            Assert.Equal("", source["NOTE"]);
             Assert.Equal("", source["SIZE"]);
+            Assert.Equal("x", source[3]);
             Assert.False(source.Next());
             Assert.Equal("pumps.csv", source.FileName);
             Assert.Equal("Pump", source.SheetName);

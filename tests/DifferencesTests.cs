@@ -51,9 +51,12 @@ namespace PnPCommonMgd.Tests
             PnPMap map = Fixtures.PumpMap();
             map.ClassPropertyMaps["Pump"].PropertyPairCollection["Tag"].ValueMaps.Add(new PnPValueMap("P-101", "101"));
 
-            PnPDifferances diffs = Compare("PUMP ID,TAG,STATUS\n9,101,O\n2,P-102,O\n3,P-103,X\n", Pumps(), map);
+            const string csv = "PUMP ID,TAG,STATUS\n9,101,O\n2,P-102,O\n3,P-103,X\n";
+            RowTarget bound = Pumps();
+            bound.BoundPrefix = "Pump.";
 
-            Assert.Equal(new[] { "2 Status: Closed -> Open", "3 Status: Open -> X" }, Changes(diffs));
+            Assert.Equal(new[] { "2 Status: Closed -> Open", "3 Status: Open -> X" }, Changes(Compare(csv, Pumps(), map)));
+            Assert.Equal(new[] { "2 Status: Closed -> Open", "3 Status: Open -> X" }, Changes(Compare(csv, bound, map)));
         }
 
         [Fact]
@@ -61,11 +64,11 @@ namespace PnPCommonMgd.Tests
         {
             PnPMap map = Fixtures.PumpMap();
             map.ClassPropertyMaps["Pump"].PropertyPairCollection["Status"].ValueMaps.Add(new PnPValueMap("Opened", "O"));
-            var target = new RowTarget(Cols, new[] { "1", "P-101", "Opened" }, new[] { "2", "P-102", "Closed" });
+            var target = new RowTarget(Cols, new[] { "1", "P-101", "Opened" }, new[] { "2", "P-102", "Closed" }, new[] { "3", "P-103", null });
 
-            PnPDifferances diffs = Compare("TAG,STATUS\nP-101,O\nP-102,O\n", target, map);
+            PnPDifferances diffs = Compare("TAG,STATUS\nP-101,O\nP-103,O\nP-102,O\n", target, map);
 
-            Assert.Equal(new[] { "2 Status: Closed -> O" }, Changes(diffs));
+            Assert.Equal(new[] { "2 Status: Closed -> O", "3 Status:  -> O" }, Changes(diffs));
         }
 
         [Fact]

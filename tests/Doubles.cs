@@ -10,7 +10,8 @@ using ClosedXML.Excel;
 namespace PnPCommonMgd.Tests
 {
     /// <summary>
-    /// A caller's rows as an import target: the first column holds the numeric row id.
+    /// A caller's rows as an import target: the first column holds the numeric row id. Its cells are read
+    /// by bound names, which are the property names behind BoundPrefix.
     /// </summary>
     class RowTarget : PnPImportTarget
     {
@@ -32,16 +33,17 @@ namespace PnPCommonMgd.Tests
             names.AddRange(m_cols);
             return names;
         }
-        public string GetBoundPropertyName(string propName) { return propName; }
+        public string BoundPrefix { get; set; } = "";
+        public string GetBoundPropertyName(string propName) { return BoundPrefix + propName; }
         public void Reset() { m_pos = -1; }
         public bool Next() { return ++m_pos < m_rows.Length; }
         public string this[int xindex, int yindex] { get { return m_rows[yindex][xindex]; } }
-        public string this[string col, int row] { get { return m_rows[row][Array.IndexOf(m_cols, col)]; } }
+        public string this[string col, int row] { get { return m_rows[row][Array.FindIndex(m_cols, c => GetBoundPropertyName(c) == col)]; } }
         public string this[string index] { get { return this[index, m_pos]; } }
         public string this[int index] { get { return m_rows[m_pos][index]; } }
         public MapCellKey MakeDiffKey(string keyCol, string colName, int rowIdx)
         {
-            return new MapCellKey { id = int.Parse(this[keyCol, rowIdx]), colName = colName };
+            return new MapCellKey { id = int.Parse(this[GetBoundPropertyName(keyCol), rowIdx]), colName = colName };
         }
     }
 

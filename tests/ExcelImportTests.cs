@@ -39,6 +39,33 @@ namespace PnPCommonMgd.Tests
         }
 
         [Fact]
+        public void RowsAfterABlankOneAndRepeatedHeadersAreRead()
+        {
+            string file = Path.Combine(Fixtures.Folder(), "gaps.xlsx");
+            using (var wb = new XLWorkbook())
+            {
+                IXLWorksheet ws = wb.Worksheets.Add("Pumps");
+                ws.Cell(1, 1).Value = "TAG";
+                ws.Cell(1, 2).Value = "TAG";
+                ws.Cell(2, 1).Value = "P-101";
+                ws.Cell(4, 1).Value = "P-103";
+                ws.Cell(4, 2).Value = "x";
+                wb.SaveAs(file);
+            }
+            var source = new PnPExcelSheetImportSource(file, "Pumps");
+            source.Prepare(null);
+
+            Assert.Equal(new[] { "TAG", "TAG" }, source.getPropertyNames().Cast<string>());
+            Assert.True(source.Next());
+            Assert.True(source.Next());
+            Assert.Equal("", source["TAG"]);
+            Assert.True(source.Next());
+            Assert.Equal("P-103", source["TAG"]);
+            Assert.False(source.Next());
+            source.Dispose();
+        }
+
+        [Fact]
         public void MissingSheetShowsAWarningAndGivesNoRows()
         {
             string file = Path.Combine(Fixtures.Folder(), "other.xlsx");
