@@ -134,10 +134,10 @@ namespace Autodesk.ProcessPower.Common
                                     {
                                         if ((officeInstallRoot = officeProductRoot.OpenSubKey("ProductVersion")) != null)
                                         {
-                                            string strVer = (string)officeInstallRoot.GetValue("LastProduct");
+                                            string strVer = (string)officeInstallRoot.GetValue("LastProduct") ?? string.Empty;
                                             // get "major" ver from string such as 12.0.6219.3730 by trimming the string at the 2nd appearance of the "."
-                                            int dotIndex = string.IsNullOrEmpty(strVer) ? -1 : strVer.IndexOf('.');
-                                            dotIndex = string.IsNullOrEmpty(strVer) ? -1 : strVer.IndexOf('.', dotIndex+1);
+                                            int dotIndex = strVer.IndexOf('.');
+                                            dotIndex = strVer.IndexOf('.', dotIndex+1);
                                             decimal instOfVer = string.IsNullOrEmpty(strVer) ? kotoOVer : Decimal.Parse(dotIndex < 0 ? strVer : strVer.Substring(0, dotIndex), CultureInfo.InvariantCulture);
                                             if (instOfVer > kotoOVer) kotoOVer = instOfVer;
                                         }
