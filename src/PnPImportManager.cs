@@ -100,19 +100,19 @@ namespace Autodesk.ProcessPower.Common
 
 			try
 			{
-				// Despite its name, tgtToExtMap goes from external column name to target property
-				// name, and extToTgtMap goes from target property name to the bound name used to
-				// read target rows. Hashtable.Add throws ArgumentException on a repeated name, and
+				// extToTgtMap goes from external column name to target property name, and
+				// tgtToBoundMap goes from target property name to the bound name used to read
+				// target rows. Hashtable.Add throws ArgumentException on a repeated name, and
 				// the catch at the end turns that into a return of what was collected.
+				Hashtable tgtToBoundMap = new Hashtable();
 				Hashtable extToTgtMap = new Hashtable();
-				Hashtable tgtToExtMap = new Hashtable();
 				string prop;
 				foreach( string ss in tgtNames )
 				{
 					if( cMap == null )
 					{
+						tgtToBoundMap.Add(ss, ss);
 						extToTgtMap.Add(ss, ss);
-						tgtToExtMap.Add(ss, ss);
 					}
 					else
 					{
@@ -125,8 +125,8 @@ namespace Autodesk.ProcessPower.Common
 						// Target rows are read through the bound name the target reports, not
 						// through the class property name itself.
 						prop = m_target.GetBoundPropertyName( ss );
-						extToTgtMap.Add( ss, prop );
-						tgtToExtMap.Add( pair.ExternalPropertyName, ss );
+						tgtToBoundMap.Add( ss, prop );
+						extToTgtMap.Add( pair.ExternalPropertyName, ss );
 					}
 				}
 
@@ -134,15 +134,15 @@ namespace Autodesk.ProcessPower.Common
 				// The stored int is the row's zero-based position in Next() order, which is later
 				// used to read that same row by index. When keys repeat, only the first row is
 				// kept.
-				Dictionary<StringCollection, int> srcMap = new Dictionary<StringCollection,int>( com );
+				Dictionary<StringCollection, int> tgtRowMap = new Dictionary<StringCollection,int>( com );
 				StringCollection pks = new StringCollection();
 				int index = 0;
-				int count;
+				int tgtRowIndex;
 				while( m_target.Next() )
 				{
 					foreach( string ss in tgtPrimary )
 					{
-						string v = m_target[(string)extToTgtMap[ss]];
+						string v = m_target[(string)tgtToBoundMap[ss]];
 						if( cMap != null )
 						{
 							// Each target key value is turned into its external value when a value
@@ -154,8 +154,8 @@ namespace Autodesk.ProcessPower.Common
 						}
 						pks.Add( v );
 					}
-					if( !srcMap.ContainsKey(pks) )
-						srcMap.Add( pks, index );
+					if( !tgtRowMap.ContainsKey(pks) )
+						tgtRowMap.Add( pks, index );
 					
 					pks = new StringCollection();
 					++index;
@@ -174,27 +174,27 @@ namespace Autodesk.ProcessPower.Common
 					}
 					if( pks.Count == extPrimary.Count )
 					{
-						count = 0;
-						if( srcMap.TryGetValue( pks, out count ) )
+						tgtRowIndex = 0;
+						if( tgtRowMap.TryGetValue( pks, out tgtRowIndex ) )
 						{
 							foreach( string ss in m_source.getPropertyNames() )
 							{
 								if( !String.IsNullOrEmpty(ss) && !extPrimary.Contains(ss) )
 								{
-									if( tgtToExtMap.ContainsKey( ss ) )
+									if( extToTgtMap.ContainsKey( ss ) )
 									{
-										string tgtName = (string)tgtToExtMap[ss];
+										string tgtName = (string)extToTgtMap[ss];
 										// The primary key comparison ignores case, while
 										// IgnoringColumns does not.
 										if( String.Compare( tgtName, m_primaryKey, true ) == 0 || IgnoringColumns.Contains( tgtName ) )
 											continue;
 										string v = m_source[ss];
-										object srcvalue = null;
+										object tgtValue = null;
 										if( v != null )
 										{
 											// Reads the matched target row by the index stored for
 											// its key.
-											srcvalue = m_target[(string)extToTgtMap[tgtName],count];
+											tgtValue = m_target[(string)tgtToBoundMap[tgtName],tgtRowIndex];
 											if( cMap != null )
 											{
 												PnPPropertyPair pair = cMap.FindPairByExternalPropertyName( ss );
@@ -211,9 +211,9 @@ namespace Autodesk.ProcessPower.Common
 												else
 												{
 													foreach( PnPValueMap mapItem in valueMaps )
-														if( srcvalue != null && String.Compare( mapItem.Name, srcvalue.ToString() ) == 0 )
+														if( tgtValue != null && String.Compare( mapItem.Name, tgtValue.ToString() ) == 0 )
 														{
-															v = srcvalue.ToString();
+															v = tgtValue.ToString();
 															break;
 														}
 												}
@@ -223,16 +223,16 @@ namespace Autodesk.ProcessPower.Common
 											// is not blank. For example, target 10 and source "10"
 											// are equal, but target null and source "" count as a
 											// change.
-											if( ( ( v != null && srcvalue != null && srcvalue.ToString() != v.ToString() ) || ( v != null && srcvalue == null ) || ( v == null && srcvalue != null && srcvalue.ToString().Trim().Length > 0 ) ) )
+											if( ( ( v != null && tgtValue != null && tgtValue.ToString() != v.ToString() ) || ( v != null && tgtValue == null ) || ( v == null && tgtValue != null && tgtValue.ToString().Trim().Length > 0 ) ) )
 											{
-												MapCellKey mk = ((PnPImportTarget)m_target).MakeDiffKey( m_primaryKey, tgtName, count );
+												MapCellKey mk = m_target.MakeDiffKey( m_primaryKey, tgtName, tgtRowIndex );
 												// Only keys with a positive id are recorded. A later
 												// source row that hits the same cell replaces the
 												// earlier entry.
 												if( mk.id > 0 )
 												{
 													MapCellValue mv;
-													mv.cellOldValue = srcvalue == null ? String.Empty : srcvalue.ToString();
+													mv.cellOldValue = tgtValue == null ? String.Empty : tgtValue.ToString();
 													if( v == null )
 														mv.cellNewValue = String.Empty;
 													else
