@@ -114,7 +114,7 @@ namespace Autodesk.ProcessPower.Common
         {
             RegistryKey officeVersionRoot, officeProductRoot, officeInstallRoot;
 
-            decimal kotoOVer = -1.0M;
+            decimal excelVersion = -1.0M;
 
             try
             {
@@ -129,7 +129,7 @@ namespace Autodesk.ProcessPower.Common
                             {
                                 if (File.Exists((string)officeInstallRoot.GetValue("Path") + "EXCEL.EXE"))
                                 {
-                                    kotoOVer = 12.0M;
+                                    excelVersion = 12.0M;
                                     if ((officeProductRoot = officeVersionRoot.OpenSubKey("Common")) != null)
                                     {
                                         if ((officeInstallRoot = officeProductRoot.OpenSubKey("ProductVersion")) != null)
@@ -138,8 +138,8 @@ namespace Autodesk.ProcessPower.Common
                                             // get "major" ver from string such as 12.0.6219.3730 by trimming the string at the 2nd appearance of the "."
                                             int dotIndex = strVer.IndexOf('.');
                                             dotIndex = strVer.IndexOf('.', dotIndex+1);
-                                            decimal instOfVer = string.IsNullOrEmpty(strVer) ? kotoOVer : Decimal.Parse(dotIndex < 0 ? strVer : strVer.Substring(0, dotIndex), CultureInfo.InvariantCulture);
-                                            if (instOfVer > kotoOVer) kotoOVer = instOfVer;
+                                            decimal installedVersion = string.IsNullOrEmpty(strVer) ? excelVersion : Decimal.Parse(dotIndex < 0 ? strVer : strVer.Substring(0, dotIndex), CultureInfo.InvariantCulture);
+                                            if (installedVersion > excelVersion) excelVersion = installedVersion;
                                         }
                                     }
                                 }
@@ -151,7 +151,7 @@ namespace Autodesk.ProcessPower.Common
             catch (Exception)
             {
             }
-            return kotoOVer;
+            return excelVersion;
         }
         public static decimal OfficeProductVersion
         {
