@@ -513,39 +513,38 @@ namespace Autodesk.ProcessPower.Common
                 }
                
                 // Loop through xml file by element name, look up in table / create the corresponding table.
-                foreach (string m_nodeName in xmlRel.Keys)
+                foreach (string nodeName in xmlRel.Keys)
                 {
-                    List<int> typeId = xmlRel[m_nodeName];
+                    List<int> typeId = xmlRel[nodeName];
 
                     XmlNodeList node_org = null;
 					// get localized string table overrides before 
-					if (String.Compare(m_nodeName, XmlElementNames[(int)StringTableType.ClassNameOrProperty], StringComparison.InvariantCultureIgnoreCase) == 0
+					if (String.Compare(nodeName, XmlElementNames[(int)StringTableType.ClassNameOrProperty], StringComparison.InvariantCultureIgnoreCase) == 0
 						&& !string.IsNullOrEmpty(m_override))
 					{
-						string	xpath = string.Format("Overrides/Override[@standard=\"{0}\"]/{1}/data", m_override, m_nodeName);
+						string	xpath = string.Format("Overrides/Override[@standard=\"{0}\"]/{1}/data", m_override, nodeName);
 						node_org = xmldoc.DocumentElement.SelectNodes(xpath);
 					}
                     
                     // Select all the "data" elements (2.0)
-                    foreach (XmlNode item in xmldoc.DocumentElement.SelectNodes(m_nodeName + "/data"))
+                    foreach (XmlNode item in xmldoc.DocumentElement.SelectNodes(nodeName + "/data"))
 					{
                         // Test for an attribute...
-                        XmlAttribute attrib = null;
-						attrib = (XmlAttribute)(item.Attributes.GetNamedItem("id")); 
+                        XmlAttribute attrib = (XmlAttribute)(item.Attributes.GetNamedItem("id")); 
 						       
                         // ... de-refference the attribute
                         if (attrib != null && attrib.Value != null)
                         {
                             // attribue doesn't work if it's a "name" attribute of "id" attributes are there
-                            string pic = attrib.Value;
+                            string idValue = attrib.Value;
 
                             // loop through id-breakdown list until we find a unique match
                             foreach(int typeIndex in typeId)
 							{
                                 string id = IdAttributePrefixes[typeIndex];
-                                if (pic.StartsWith(id))
+                                if (idValue.StartsWith(id))
                                 {
-                                    string key = pic.Substring(id.Length);
+                                    string key = idValue.Substring(id.Length);
                                     tables[typeIndex][key] = item.InnerText;
                                     break;
                                 }
@@ -559,20 +558,19 @@ namespace Autodesk.ProcessPower.Common
 						foreach(XmlNode item_org in  node_org)
 						{
 							// Test for an attribute...
-							XmlAttribute attrib_org = null;
-							attrib_org = (XmlAttribute)(item_org.Attributes.GetNamedItem("id")); 
+							XmlAttribute attrib_org = (XmlAttribute)(item_org.Attributes.GetNamedItem("id")); 
 							// ... de-refference the attribute
 							if (attrib_org != null && attrib_org.Value != null)
 							{
 								// attribue doesn't work if it's a "name" attribute of "id" attributes are there
-								string pic = attrib_org.Value;
+								string idValue = attrib_org.Value;
 								// loop through id-breakdown list until we find a unique match
 								foreach(int typeIndex in typeId)
 								{
 									string id = IdAttributePrefixes[typeIndex];
-									if (pic.StartsWith(id))
+									if (idValue.StartsWith(id))
 									{
-										string key = pic.Substring(id.Length);
+										string key = idValue.Substring(id.Length);
 										tables[typeIndex][key] = item_org.InnerText;
 										break;
 									}
