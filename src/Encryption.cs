@@ -199,8 +199,7 @@ namespace Autodesk.ProcessPower.Common
             StringBuilder builder = new StringBuilder();
             for (int iLoop = 0; iLoop < bytes.Length; iLoop++)
             {
-                string tmpBuilder = string.Format("{0:X2}", bytes[iLoop]);
-                builder.Append(tmpBuilder);
+                builder.Append(string.Format("{0:X2}", bytes[iLoop]));
             }
             return builder.ToString();
         }
@@ -277,7 +276,7 @@ namespace Autodesk.ProcessPower.Common
                         byte[] hashvalue = new byte[16];
 
                         // get 16-bytes of resulting hash
-                        uint length = (uint)16;
+                        uint length = 16;
 
                         if (CryptGetHashParam(phHash,           // handle to hash object from which you want to get a value
                                     2,                          // get a computed hash value (HP_HASHVAL)

@@ -269,7 +269,7 @@ namespace Autodesk.ProcessPower.Common
 
             // Max 31 characher for all excel file formats,..
             if (sheetName.Length > MAXSHEETNAMELENGTH)
-                sheetName = sheetName.Substring(0, 31);
+                sheetName = sheetName.Substring(0, MAXSHEETNAMELENGTH);
 
             // Remove invalid chars
             string inValidChars = @"[:\\/\?\*\[\]]";

@@ -98,9 +98,7 @@ namespace Autodesk.ProcessPower.Common
 
       foreach (string file in System.IO.Directory.GetFiles(pFolderPath))
       {
-        string filepath = file;
-        System.IO.FileInfo fileInfo = new System.IO.FileInfo(filepath);
-        System.IO.File.SetAttributes(filepath, System.IO.FileAttributes.Normal);
+        System.IO.File.SetAttributes(file, System.IO.FileAttributes.Normal);
         System.IO.File.Delete(file);
       }
 
