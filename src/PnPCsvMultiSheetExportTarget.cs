@@ -119,15 +119,7 @@ namespace Autodesk.ProcessPower.Common
         }
         i++;
 
-        try
-        {
-          File.Copy(tempFile, saveFileName, true);
-        }
-        catch
-        {
-          // the copy failed: the exported data is not where it was asked for, so say so.
-          throw;
-        }
+        File.Copy(tempFile, saveFileName, true);
       }
       //cleanup all temp files
       foreach (KeyValuePair<string, string> tf in m_tempFiles)
@@ -168,16 +160,14 @@ namespace Autodesk.ProcessPower.Common
     /// <param name="readOnly">denotes a column as read-only</param>
     public void NewCol(string name, bool readOnly)
     {
-      if (m_activeSheet == null)
-        return;
-      if (!m_columns.ContainsKey(m_activeSheet))
-      {
-        m_columns.Add(m_activeSheet, new Dictionary<string, bool>());
-      }
-      m_columns[m_activeSheet].Add(name, readOnly);
-
       if (m_activeSheet != null)
       {
+        if (!m_columns.ContainsKey(m_activeSheet))
+        {
+          m_columns.Add(m_activeSheet, new Dictionary<string, bool>());
+        }
+        m_columns[m_activeSheet].Add(name, readOnly);
+
         if (m_openSheet != null && string.Compare(m_activeSheet, m_openSheet) == 0)
         {
           m_target.NewCol(name, false);

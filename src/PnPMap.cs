@@ -134,8 +134,9 @@ namespace Autodesk.ProcessPower.Common
 		{
 			try
 			{
-				if( !String.IsNullOrEmpty( Path.GetDirectoryName(filename) ) && !Directory.Exists( Path.GetDirectoryName(filename) ) )
-					Directory.CreateDirectory( Path.GetDirectoryName(filename) );
+				string folder = Path.GetDirectoryName(filename);
+				if( !String.IsNullOrEmpty( folder ) && !Directory.Exists( folder ) )
+					Directory.CreateDirectory( folder );
 				StreamWriter writer = new StreamWriter( filename );
 				ToXmlStreamWriter( writer );
 				writer.Close();
